@@ -159,8 +159,8 @@ namespace Preactor.ObjectModelExtensions
 
             // The time type is switched to per-batch so the batch time written next is used as the
             // whole operation length.
-            operation.Set("ProcessTimeType", "Time Per Batch");
-            operation.Set("BatchTime", duration);
+            operation.SetFieldValue("Process Time Type", "Time Per Batch");
+            operation.SetFieldValue("Batch Time", duration);
             int resourceNumber = board.GetResourceNumber(operation.ResourceName);
             // Evaluation must come before recalculation so the resource picks up the new batch
             // time.
@@ -208,14 +208,14 @@ namespace Preactor.ObjectModelExtensions
             where T : PreactorRecord, IOperation
         {
             PreactorObjectModel p = operation.PreactorObjectModel;
-            // The duplicate is made before the quantity check, so it exists even when the argument
-            // is rejected.
-            T orig = operation.DuplicateOperation();
 
             // Equal quantity is rejected too, so both parts always keep a positive share when the
             // quantity is positive.
             if (quantity >= operation.Quantity)
                 throw new ArgumentException($"The 'quantity' value is greater than the 'operation.Quantity' value, for operation: {operation}");
+
+            // The duplicate is made after the quantity check, so a rejected split leaves no copy.
+            T orig = operation.DuplicateOperation();
 
             // Quantities are only split when the model resolves a product type; otherwise the copy
             // keeps the full original values.
@@ -235,6 +235,23 @@ namespace Preactor.ObjectModelExtensions
             }
 
             return orig;
+        }
+
+        /// <summary>
+        ///     Creates a record in the operation's format that holds a copy of each mapped field of the operation.
+        /// </summary>
+        /// <param name="operation">The operation to copy</param>
+        public static T DuplicateOperation<T>(this T operation)
+            where T : PreactorRecord, IOperation
+        {
+            PreactorObjectModel p = operation.PreactorObjectModel;
+            int recordNumber = p.Preactor.CreateRecord(operation.FormatName);
+            T copy = p.GetRecord<IOperation>(recordNumber) as T;
+
+            // The key is copied too, but a PrimaryKey value writes nothing, so the copy keeps its own.
+            foreach (string propertyName in p.TypePreactorFields[operation.GetType()])
+                copy.SetValue(propertyName, operation.GetValue(propertyName));
+            return copy;
         }
 
         /// <summary>

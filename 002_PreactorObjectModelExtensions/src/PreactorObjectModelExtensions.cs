@@ -49,11 +49,11 @@ namespace Preactor.ObjectModelExtensions
 
                 Type genericType = preactorObjectModel.ResolveType<IOperation>();
                 string operationName = product.GetFieldValue<string>("Operation Name");
-                // These writes go back to the product record with the values just read from it;
-                // the new operation is not changed by them.
-                product.SetFieldValue("Operation Name", operationName);
-                product.SetFieldValue("Process Time Type", product.GetFieldValue<string>("Process Time Type"));
-                product.SetFieldValue("Batch Time", product.GetFieldValue<TimeSpan>("Batch Time").TotalDays);
+                // The routing step's name, process time type and batch time are copied onto the new
+                // operation.
+                operation.SetFieldValue("Operation Name", operationName);
+                operation.SetFieldValue("Process Time Type", product.GetFieldValue<string>("Process Time Type"));
+                operation.SetFieldValue("Batch Time", product.GetFieldValue<TimeSpan>("Batch Time").TotalDays);
 
                 FormatFieldPair? classStr = preactor.FindFirstClassificationString( "MATERIAL CONTROL COMPLETE");
                 if (classStr != null)

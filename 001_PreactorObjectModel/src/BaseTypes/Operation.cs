@@ -359,7 +359,7 @@ namespace Preactor.ObjectModel.BaseTypes
         {
             get
             {
-                return (int)this.GetValue("LotSize");
+                return (double)this.GetValue("LotSize");
             }
 
             set

@@ -13,7 +13,7 @@ namespace Preactor.ObjectModel.BaseTypes
         public ResourceGroup(PrimaryKey id, PreactorObjectModel preactorObjectModel)
             : base(id, preactorObjectModel)
         {
-            // The resource grid is read once, when the record is built.
+            // The resource grid is read when the record is built, and again on Refresh.
             GetResources();
         }
 
@@ -32,6 +32,14 @@ namespace Preactor.ObjectModel.BaseTypes
         public IEnumerable<IResource> Resources { get; set; }
 
         #endregion
+
+        /// <summary>
+        /// Reads the resource grid again.
+        /// </summary>
+        public override void Refresh()
+        {
+            GetResources();
+        }
 
         private void GetResources()
         {

@@ -51,6 +51,14 @@ namespace Preactor.ObjectModel.Entities
             OnDeleted(RecordEventArgs.Empty);
         }
 
+        /// <summary>
+        /// Fields are read from the scheduler on each access, so a record holds nothing to re-read
+        /// unless it overrides this.
+        /// </summary>
+        public virtual void Refresh()
+        {
+        }
+
         public void SetValue(string propertyName, object value)
         {
             var property = ThisType.GetProperty(propertyName);

@@ -10,6 +10,7 @@ namespace Preactor.ObjectModel.Entities
         TimePerHour,
         ResourceSpecificOpTime,
         ResourceSpecificBatchTime,
-        ResourceSpecificRatePerHour
+        ResourceSpecificRatePerHour,
+        EndTime
     }
 }

@@ -16,6 +16,11 @@ namespace Preactor.ObjectModel.Interfaces
         void Delete();
 
         /// <summary>
+        /// Reads again what the record holds from the scheduler.
+        /// </summary>
+        void Refresh();
+
+        /// <summary>
         /// Takes a field name as a string rather than a mapped property.
         /// </summary>
         T GetFieldValue<T>(string fieldName);
