@@ -89,6 +89,7 @@ namespace Tests
             Assert.Same(mill, Model.GetRecord<IResource>(mill.Id));
             Assert.Equal(new[] { lathe, mill }, Model.GetAllRecords<IResource>());
             Assert.Same(mill, Model.GetRecordByName<IResource>("Mill"));
+            Assert.Throws<ArgumentException>(() => Model.GetRecordByName<IResource>("Drill"));
         }
 
         [Fact]
@@ -209,6 +210,8 @@ namespace Tests
             Assert.Equal("Turn", operation.GetFieldValue<string>("Operation Name"));
             Assert.Throws<ArgumentException>(() => operation.GetFieldValue<string>("Colour"));
             Assert.Throws<ArgumentException>(() => operation.SetFieldValue("Colour", "Red"));
+            Assert.Throws<ArgumentException>(() => operation.SetFieldValue("Batch Time", 0.25f));
+            Assert.Equal(0.5, operation.GetFieldValue<double>("Batch Time"));
         }
 
         [Fact]

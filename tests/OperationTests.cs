@@ -214,6 +214,7 @@ namespace Tests
             Board.SetLocateState(false);
             new[] { third }.HighlightOperations(0);
             Assert.True(Board.LocateState);
+            new Operation[0].HighlightOperations(0);
 
             Assert.Equal(new[] { 1, 2, 3 }, Board.LocatedOperations.OrderBy(record => record));
         }

@@ -252,10 +252,11 @@ namespace Preactor.ObjectModel
         {
             // Searching starts from record 0, so the first matching record in the table is found.
             int recordNumber = 0;
-            // Needs a Name property mapped on the type; the returned record number is passed on to
-            // GetRecord unchecked.
+            // Needs a Name property mapped on the type; a name that no record has throws.
             FormatFieldPair pkFormatFieldPair = this.GetFormatFieldPair("Name", this.ResolveType<TInterface>());
             recordNumber = this.Preactor.FindMatchingRecord(pkFormatFieldPair, recordNumber, name, SearchDirection.First);
+            if (recordNumber < 1)
+                throw new ArgumentException(string.Format("No record named: '{0}' was found in the format: {1}", name, this.GetFormatName<TInterface>()));
             return this.GetRecord<TInterface>(recordNumber);
         }
 

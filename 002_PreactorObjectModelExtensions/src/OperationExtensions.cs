@@ -36,8 +36,9 @@ namespace Preactor.ObjectModelExtensions
             if (operations == null)
                 throw new NullReferenceException("Operations is null");
 
-            // The board is taken from the first element, so an empty sequence throws from First()
-            // here, not at the null check above.
+            // An empty sequence highlights nothing; otherwise the board is taken from the first element.
+            if (!operations.Any())
+                return;
             IPlanningBoard board = operations.First().PreactorObjectModel.Preactor.PlanningBoard;
 
             // Each operation is marked in turn; with a non-zero duration the board refreshes after
@@ -248,8 +249,8 @@ namespace Preactor.ObjectModelExtensions
             int recordNumber = p.Preactor.CreateRecord(operation.FormatName);
             T copy = p.GetRecord<IOperation>(recordNumber) as T;
 
-            // The key is copied too, but a PrimaryKey value writes nothing, so the copy keeps its own.
-            foreach (string propertyName in p.TypePreactorFields[operation.GetType()])
+            // The key is not copied, so the copy keeps its own.
+            foreach (string propertyName in p.TypePreactorFields[operation.GetType()].Where(name => name != "Id"))
                 copy.SetValue(propertyName, operation.GetValue(propertyName));
             return copy;
         }

@@ -239,6 +239,9 @@ namespace Preactor.ObjectModel.Entities
                     var timeSpan = (TimeSpan) value;
                     PreactorObjectModel.Preactor.WriteField(formatFieldPair, Id, timeSpan.TotalDays);
                     break;
+                default:
+                    throw new ArgumentException(string.Format("The value type: {0}, cannot be written to the format field pair: {1}",
+                        value.GetType().FullName, formatFieldPair));
             }
         }
     }
