@@ -36,7 +36,8 @@ namespace Preactor.ObjectModelExtensions
             if (operations == null)
                 throw new NullReferenceException("Operations is null");
 
-            // An empty sequence highlights nothing; otherwise the board is taken from the first element.
+            // An empty sequence highlights nothing; otherwise the board is taken from the first
+            // element.
             if (!operations.Any())
                 return;
             IPlanningBoard board = operations.First().PreactorObjectModel.Preactor.PlanningBoard;
