@@ -183,14 +183,14 @@ namespace Preactor.ObjectModel
             return this.GetFormatNameForType(type);
         }
 
-        public string GetFormatNameForType(Type implemetedType)
+        public string GetFormatNameForType(Type implementedType)
         {
             // Checks FormatNumbers but reads FormatNames; both are filled together in
             // BuildFormatFieldPairDefinitions.
-            return this.FormatNumbers.ContainsKey(implemetedType)
-                    ? this.FormatNames[implemetedType]
+            return this.FormatNumbers.ContainsKey(implementedType)
+                    ? this.FormatNames[implementedType]
                     : throw new ArgumentException(string.Format("The Format Number for the type : '{0}' is not defined.",
-                                                        implemetedType));
+                                                        implementedType));
         }
 
         public int GetFormatNumber<TInterface>()
@@ -253,8 +253,8 @@ namespace Preactor.ObjectModel
             // Searching starts from record 0, so the first matching record in the table is found.
             int recordNumber = 0;
             // Needs a Name property mapped on the type; a name that no record has throws.
-            FormatFieldPair pkFormatFieldPair = this.GetFormatFieldPair("Name", this.ResolveType<TInterface>());
-            recordNumber = this.Preactor.FindMatchingRecord(pkFormatFieldPair, recordNumber, name, SearchDirection.First);
+            FormatFieldPair nameFormatFieldPair = this.GetFormatFieldPair("Name", this.ResolveType<TInterface>());
+            recordNumber = this.Preactor.FindMatchingRecord(nameFormatFieldPair, recordNumber, name, SearchDirection.First);
             if (recordNumber < 1)
                 throw new ArgumentException(string.Format("No record named: '{0}' was found in the format: {1}", name, this.GetFormatName<TInterface>()));
             return this.GetRecord<TInterface>(recordNumber);
@@ -297,26 +297,26 @@ namespace Preactor.ObjectModel
             
             StringBuilder errorMessageBuilder = new StringBuilder();
 
-            //Fetch Interface attributes
-            foreach (KeyValuePair<Type, Dictionary<string, RecordDefinition>> interfacePreactorFields in this.FormatRecordDefinitions)
+            //Fetch the format attribute of each implementing type
+            foreach (KeyValuePair<Type, Dictionary<string, RecordDefinition>> typeRecordDefinitions in this.FormatRecordDefinitions)
             {
-                object[] classCustomAttributes = interfacePreactorFields.Key.GetCustomAttributes(true);
+                object[] classCustomAttributes = typeRecordDefinitions.Key.GetCustomAttributes(true);
                 // Each implementing type must carry exactly one PreactorFormat attribute, or
                 // Single throws.
                 string formatName = classCustomAttributes.OfType<PreactorFormatAttribute>().Select(classAttribute => classAttribute.FormatName).Single();
                 int formatNumber = this.Preactor.GetFormatNumber(formatName);
-                this.FormatNumbers.Add(interfacePreactorFields.Key, formatNumber);
-                this.FormatNames.Add(interfacePreactorFields.Key, formatName);
-                this.FormatFieldPairDefinitions.Add(interfacePreactorFields.Key, new Dictionary<string, FormatFieldPair>());
+                this.FormatNumbers.Add(typeRecordDefinitions.Key, formatNumber);
+                this.FormatNames.Add(typeRecordDefinitions.Key, formatName);
+                this.FormatFieldPairDefinitions.Add(typeRecordDefinitions.Key, new Dictionary<string, FormatFieldPair>());
 
-                foreach (KeyValuePair<string, RecordDefinition> recordDefinition in interfacePreactorFields.Value)
+                foreach (KeyValuePair<string, RecordDefinition> recordDefinition in typeRecordDefinitions.Value)
                 {
                     // Missing fields are collected and reported together rather than failing on
                     // the first one.
                     FormatFieldPairInformation formatFieldPairInformation = this.GetFormatFieldPairInformation(recordDefinition.Value, formatNumber);
 
                     if (formatFieldPairInformation.Success)
-                        this.FormatFieldPairDefinitions[interfacePreactorFields.Key].Add(recordDefinition.Key, formatFieldPairInformation.FormatFieldPair);
+                        this.FormatFieldPairDefinitions[typeRecordDefinitions.Key].Add(recordDefinition.Key, formatFieldPairInformation.FormatFieldPair);
                     else
                         errorMessageBuilder.AppendLine(formatFieldPairInformation.ErrorMessage);
                 }

@@ -31,7 +31,7 @@ namespace Preactor.ObjectModelExtensions
         public static void HighlightOperations<T>(this IEnumerable<T> operations, int durationInMilliseconds)
             where T : PreactorRecord, IOperation
         {
-            Debug.Assert(durationInMilliseconds >= 0, "durationInMillisecnds must be equal or greater than 0");
+            Debug.Assert(durationInMilliseconds >= 0, "durationInMilliseconds must be equal or greater than 0");
 
             if (operations == null)
                 throw new NullReferenceException("Operations is null");
@@ -217,7 +217,7 @@ namespace Preactor.ObjectModelExtensions
                 throw new ArgumentException($"The 'quantity' value is greater than the 'operation.Quantity' value, for operation: {operation}");
 
             // The duplicate is made after the quantity check, so a rejected split leaves no copy.
-            T orig = operation.DuplicateOperation();
+            T copy = operation.DuplicateOperation();
 
             // Quantities are only split when the model resolves a product type; otherwise the copy
             // keeps the full original values.
@@ -231,12 +231,12 @@ namespace Preactor.ObjectModelExtensions
                 operation.Set("LotSize", quantity);
                 operation.Set("Quantity", quantity);
 
-                orig.Set("LotSize", origQuantity - quantity);
-                orig.Set("Quantity", origQuantity - quantity);
-                orig.Set("LotNumber", operation.LotNumber + 1);
+                copy.Set("LotSize", origQuantity - quantity);
+                copy.Set("Quantity", origQuantity - quantity);
+                copy.Set("LotNumber", operation.LotNumber + 1);
             }
 
-            return orig;
+            return copy;
         }
 
         /// <summary>

@@ -64,8 +64,8 @@ namespace Preactor.ObjectModel.BaseTypes
         }
 
         /// <summary>
-        ///     Instantiates a <see cref="Resource" /> object.  This should only be called if specifying a Preacor Primary Key.
-        ///     For all other cases <see cref="IPreactorObjectModel.AddResource" />
+        ///     Instantiates a <see cref="Resource" /> object.  This should only be called if specifying a Preactor Primary Key.
+        ///     For all other cases <see cref="PreactorObjectModel.CreateRecord{TInterface}" />
         /// </summary>
         public Resource(PrimaryKey id, PreactorObjectModel preactorObjectModel)
             : base(id, preactorObjectModel)

@@ -36,8 +36,8 @@ namespace Preactor.ObjectModel.BaseTypes
         }
 
         /// <summary>
-        ///     Instantiates a <see cref="SecondaryConstraint" /> object.  This should only be called if specifying a Preacor Primary Key.
-        ///     For all other cases <see cref="IPreactorObjectModel.AddSecondaryConstraint" />
+        ///     Instantiates a <see cref="SecondaryConstraint" /> object.  This should only be called if specifying a Preactor Primary Key.
+        ///     For all other cases <see cref="PreactorObjectModel.CreateRecord{TInterface}" />
         /// </summary>
         public SecondaryConstraint(PrimaryKey id, PreactorObjectModel preactorObjectModel)
             : base(id, preactorObjectModel)
