@@ -353,7 +353,7 @@ namespace Preactor.ObjectModel
                     this.TypePreactorFields[type].Add(property.Name);
                     
                     // More than one PreactorField attribute on a property makes Single throw.
-                    PreactorFieldAttribute attribute = propertyAttributes.OfType<PreactorFieldAttribute>().Single();
+                    PreactorFieldAttribute attribute = preactorAttributes.Single();
 
                     string preactorField = attribute.PreactorField;
                     FieldDeclarationType fieldDeclarationType = attribute.FieldDeclarationType;
@@ -364,12 +364,10 @@ namespace Preactor.ObjectModel
 
         private FormatFieldPairInformation GetFormatFieldPairInformation(RecordDefinition recordDefinition, int formatNumber)
         {
-            string preactorField;
+            string preactorField = recordDefinition.PreactorField;
             FormatFieldPair formatFieldPair = new FormatFieldPair();
             string errorMessage = string.Empty;
             bool success = true;
-
-            preactorField = recordDefinition.PreactorField;
 
             if (recordDefinition.FieldDeclarationType == FieldDeclarationType.FieldClassification)
             {

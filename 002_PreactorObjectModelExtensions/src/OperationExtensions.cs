@@ -267,8 +267,7 @@ namespace Preactor.ObjectModelExtensions
             if (operation.IsLocked)
                 return;
 
-            IPreactor preactor = operation.PreactorObjectModel.Preactor;
-            IPlanningBoard board = preactor.PlanningBoard;
+            IPlanningBoard board = operation.PreactorObjectModel.Preactor.PlanningBoard;
             board.UnallocateOperation(operation.RecordNumber, OperationSelection.Selected);
         }
 
@@ -337,9 +336,7 @@ namespace Preactor.ObjectModelExtensions
         /// <param name="operation"></param>
         public static void EvaluateRecord(this Operation operation)
         {
-            PreactorObjectModel p = operation.PreactorObjectModel;
-            IPreactor preactor = p.Preactor;
-            preactor.EvaluateRecord(operation.FormatNumber, operation.RecordNumber);
+            operation.PreactorObjectModel.Preactor.EvaluateRecord(operation.FormatNumber, operation.RecordNumber);
         }
 
         /// <summary>
@@ -348,9 +345,7 @@ namespace Preactor.ObjectModelExtensions
         /// <param name="operation"></param>
         public static void UpdateRecord(this Operation operation)
         {
-            PreactorObjectModel p = operation.PreactorObjectModel;
-            IPreactor preactor = p.Preactor;
-            preactor.UpdateRecord(operation.FormatNumber, operation.RecordNumber);
+            operation.PreactorObjectModel.Preactor.UpdateRecord(operation.FormatNumber, operation.RecordNumber);
         }
     }
 }

@@ -47,11 +47,9 @@ namespace Preactor.ObjectModelExtensions
                 operation.OperationNumber = product.OperationNumber;
                 operation.PartNumber = product.GetFieldValue<string>("Part No.");
 
-                Type genericType = preactorObjectModel.ResolveType<IOperation>();
-                string operationName = product.GetFieldValue<string>("Operation Name");
                 // The routing step's name, process time type and batch time are copied onto the new
                 // operation.
-                operation.SetFieldValue("Operation Name", operationName);
+                operation.SetFieldValue("Operation Name", product.GetFieldValue<string>("Operation Name"));
                 operation.SetFieldValue("Process Time Type", product.GetFieldValue<string>("Process Time Type"));
                 operation.SetFieldValue("Batch Time", product.GetFieldValue<TimeSpan>("Batch Time").TotalDays);
 
@@ -142,8 +140,7 @@ namespace Preactor.ObjectModelExtensions
 
         private static DateTime GetSetupStartTime<T>(T op) where T : class, IOperation
         {
-            DateTime t = op.SetupStartTime;
-            return t;
+            return op.SetupStartTime;
         }
     }
 }

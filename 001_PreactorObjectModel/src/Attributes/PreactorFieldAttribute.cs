@@ -14,10 +14,9 @@ namespace Preactor.ObjectModel.Attributes
         {
             // The two-argument form always marks the field refreshable; use the three-argument
             // form to opt out.
-            const bool isRefreshable = true;
             PreactorField = preactorField;
             FieldDeclarationType = fieldDeclarationType;
-            IsRefreshable = isRefreshable;
+            IsRefreshable = true;
         }
 
         public PreactorFieldAttribute(string preactorField, FieldDeclarationType fieldDeclarationType,

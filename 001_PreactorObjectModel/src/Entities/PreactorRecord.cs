@@ -95,11 +95,10 @@ namespace Preactor.ObjectModel.Entities
         {
             var matrixDimensions = PreactorObjectModel.Preactor.MatrixFieldSize(formatFieldPair, RecordNumber);
             var outerList = new List<List<T>>();
-            var innerList = new List<T>();
 
             for (var yy = 1; yy <= matrixDimensions.Y; yy++)
             {
-                innerList = new List<T>();
+                var innerList = new List<T>();
                 for (var xx = 1; xx <= matrixDimensions.X; xx++)
                 {
                     innerList.Add(GetMatrixFieldValue<T>(formatFieldPair, xx, yy));
